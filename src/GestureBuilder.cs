@@ -64,44 +64,53 @@ namespace audGestureBuilder
             Console.WriteLine("Building gesture file: " + tempFullPath);
 
             var fStream = new FileStream(tempFullPath, FileMode.Create, FileAccess.Write);
-            var bWriter = new rage.ToolLib.Writer.BinaryWriter(fStream, audAssetBuilderCommon.PlatformSpecific.IsBigEndian(Platform));
-
-            // Triggers are written in ascending position order.
-            IOrderedEnumerable<bwGestureMarker> orderedanims = from markers in gesture.Markers orderby markers.CropPosition select markers;
-
-            // Positions are rescaled to the built rate, e.g. source 48000 Hz to built 24000 Hz
-            // gives 0.5, so 1000 becomes 500.
-            float ratio = (float)WaveProperties.BuiltAsset.SampleRate / (float)WaveProperties.SourceAsset.SampleRate;
-
-            foreach (var marker in orderedanims)
+            try
             {
-                uint cropPosition = (uint)((long)marker.CropPosition * ratio);
-                // Only the text after the first ':' is hashed; a name without ':' is hashed whole.
-                string name = marker.Name.Substring(marker.Name.IndexOf(':') + 1);
+                var bWriter = new rage.ToolLib.Writer.BinaryWriter(fStream, audAssetBuilderCommon.PlatformSpecific.IsBigEndian(Platform));
 
-                var hash = new rage.ToolLib.Hash()
+                // Triggers are written in ascending position order.
+                IOrderedEnumerable<bwGestureMarker> orderedanims = from markers in gesture.Markers orderby markers.CropPosition select markers;
+
+                // Positions are rescaled to the built rate, e.g. source 48000 Hz to built 24000 Hz
+                // gives 0.5, so 1000 becomes 500.
+                float ratio = (float)WaveProperties.BuiltAsset.SampleRate / (float)WaveProperties.SourceAsset.SampleRate;
+
+                foreach (var marker in orderedanims)
                 {
-                    Value = name
-                };
+                    uint cropPosition = (uint)((long)marker.CropPosition * ratio);
+                    // Only the text after the first ':' is hashed; a name without ':' is hashed whole.
+                    string name = marker.Name.Substring(marker.Name.IndexOf(':') + 1);
 
-                bWriter.Write(hash.Key);
-                bWriter.Write(cropPosition);
-                bWriter.Write(marker.Clip.StartFrame);
-                bWriter.Write(marker.Clip.EndFrame);
-                bWriter.Write(marker.Clip.Rate);
-                bWriter.Write(marker.Clip.MaxWeight);
-                bWriter.Write(marker.Clip.BlendInTime);
-                bWriter.Write(marker.Clip.BlendOutTime);
+                    var hash = new rage.ToolLib.Hash()
+                    {
+                        Value = name
+                    };
 
-                // Names starting with "G_S" in any case set the flag to 1, others to 0.
-                var autorefire = marker.Name.ToUpper().StartsWith("G_S");
-                uint autofireValue = autorefire ? (uint)1 : (uint)0;
-                bWriter.Write(autofireValue);
+                    bWriter.Write(hash.Key);
+                    bWriter.Write(cropPosition);
+                    bWriter.Write(marker.Clip.StartFrame);
+                    bWriter.Write(marker.Clip.EndFrame);
+                    bWriter.Write(marker.Clip.Rate);
+                    bWriter.Write(marker.Clip.MaxWeight);
+                    bWriter.Write(marker.Clip.BlendInTime);
+                    bWriter.Write(marker.Clip.BlendOutTime);
+
+                    // Names starting with "G_S" in any case set the flag to 1, others to 0.
+                    var autorefire = marker.Name.ToUpper().StartsWith("G_S");
+                    uint autofireValue = autorefire ? (uint)1 : (uint)0;
+                    bWriter.Write(autofireValue);
+                }
+
+                bWriter.Flush();
+                bWriter.Close();
+                fStream.Close();
             }
-
-            bWriter.Flush();
-            bWriter.Close();
-            fStream.Close();
+            catch
+            {
+                fStream.Close();
+                File.Delete(tempFullPath);
+                throw;
+            }
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 
 namespace audAssetBuilderCommon
 {
-    // A wave build step, set up from "-name value" argument pairs.
     public abstract class WaveBuildBase
     {
         private readonly Dictionary<string, string> m_options = new Dictionary<string, string>();
@@ -26,7 +25,6 @@ namespace audAssetBuilderCommon
 
         public WaveProperties WaveProperties { get; private set; }
 
-        // Loads the wave properties file when one is named, then runs the step.
         public void Execute()
         {
             var wavePropertiesFile = Option("-waveProperties");

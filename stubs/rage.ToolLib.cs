@@ -31,7 +31,6 @@ namespace rage.ToolLib
 
 namespace rage.ToolLib.Writer
 {
-    // Writes uint and float values in the byte order asked for, whatever the machine's own.
     public class BinaryWriter : System.IO.BinaryWriter
     {
         private readonly bool m_isBigEndian;

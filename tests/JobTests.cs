@@ -3,7 +3,6 @@ using Xunit;
 
 namespace audGestureBuilder.Tests
 {
-    // Each test runs the built program under mono.
     public class JobTests
     {
         private static readonly string Root = Path.GetFullPath(AppContext.BaseDirectory + "../../../..");
