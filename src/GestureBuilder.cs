@@ -69,13 +69,13 @@ namespace audGestureBuilder
                 var bWriter = new rage.ToolLib.Writer.BinaryWriter(fStream, audAssetBuilderCommon.PlatformSpecific.IsBigEndian(Platform));
 
                 // Triggers are written in ascending position order.
-                IOrderedEnumerable<bwGestureMarker> orderedanims = from markers in gesture.Markers orderby markers.CropPosition select markers;
+                IOrderedEnumerable<bwGestureMarker> orderedMarkers = from marker in gesture.Markers orderby marker.CropPosition select marker;
 
                 // Positions are rescaled to the built rate, e.g. source 48000 Hz to built 24000 Hz
                 // gives 0.5, so 1000 becomes 500.
                 float ratio = (float)WaveProperties.BuiltAsset.SampleRate / (float)WaveProperties.SourceAsset.SampleRate;
 
-                foreach (var marker in orderedanims)
+                foreach (var marker in orderedMarkers)
                 {
                     uint cropPosition = (uint)((long)marker.CropPosition * ratio);
                     // Only the text after the first ':' is hashed; a name without ':' is hashed whole.
