@@ -66,18 +66,18 @@ namespace audGestureBuilder
             var fStream = new FileStream(tempFullPath, FileMode.Create, FileAccess.Write);
             try
             {
-                var bWriter = new rage.ToolLib.Writer.BinaryWriter(fStream, audAssetBuilderCommon.PlatformSpecific.IsBigEndian(Platform));
+                var bWriter = new rage.ToolLib.Writer.BinaryWriter(fStream, PlatformSpecific.IsBigEndian(Platform));
 
                 // Triggers are written in ascending position order.
                 IOrderedEnumerable<bwGestureMarker> orderedMarkers = from marker in gesture.Markers orderby marker.CropPosition select marker;
 
                 // Positions are rescaled to the built rate, e.g. source 48000 Hz to built 24000 Hz
                 // gives 0.5, so 1000 becomes 500.
-                float ratio = (float)WaveProperties.BuiltAsset.SampleRate / (float)WaveProperties.SourceAsset.SampleRate;
+                float ratio = (float)WaveProperties.BuiltAsset.SampleRate / WaveProperties.SourceAsset.SampleRate;
 
                 foreach (var marker in orderedMarkers)
                 {
-                    uint cropPosition = (uint)((long)marker.CropPosition * ratio);
+                    uint cropPosition = (uint)(marker.CropPosition * ratio);
                     // Only the text after the first ':' is hashed; a name without ':' is hashed whole.
                     string name = marker.Name.Substring(marker.Name.IndexOf(':') + 1);
 
@@ -97,7 +97,7 @@ namespace audGestureBuilder
 
                     // Names starting with "G_S" in any case set the flag to 1, others to 0.
                     var autorefire = marker.Name.ToUpper().StartsWith("G_S");
-                    uint autofireValue = autorefire ? (uint)1 : (uint)0;
+                    uint autofireValue = autorefire ? 1u : 0u;
                     bWriter.Write(autofireValue);
                 }
 
