@@ -97,8 +97,8 @@ namespace audGestureBuilder
 
                     // Names starting with "G_S" in any case set the flag to 1, others to 0.
                     var autorefire = marker.Name.ToUpper().StartsWith("G_S");
-                    uint autofireValue = autorefire ? 1u : 0u;
-                    bWriter.Write(autofireValue);
+                    uint autorefireValue = autorefire ? 1u : 0u;
+                    bWriter.Write(autorefireValue);
                 }
 
                 bWriter.Flush();
